@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Coconut : MonoBehaviour {
+
+	void Start () {
+	}
+
+	void Update () {
+	}
+}
