@@ -144,7 +144,7 @@ public class GameController : MonoBehaviour {
 
             // A monkey counts as off screen only when its offset, taken into camera space, lies
             // beyond half the collider width.
-            bool check = Mathf.Abs(cameraScroller.transform.InverseTransformPoint(relative).x) > screenWidth;
+            bool check = Mathf.Abs(cameraScroller.transform.InverseTransformPoint(monkeyPos).x) > screenWidth;
             if (check) {
                 if (sign < 0) {
                     hasMonkeyOnLeft = true;
