@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class Program
 {
-    public const string Commands = "Commands: new [delay], wait SECONDS, tap N, drag DX, esc, skip, achieve TEXT, pause, resume, restart, look, quit";
+    private const string Commands = "Commands: new [delay], wait SECONDS, tap N, drag DX, esc, skip, achieve TEXT, pause, resume, restart, look, quit";
 
     public static GameController controller;
 
@@ -32,7 +32,7 @@ public static class Program
         Wait(1 / 60f);
     }
 
-    public static void Wait(float seconds)
+    private static void Wait(float seconds)
     {
         for (int frame = 0; frame < Math.Round(seconds * 60); frame++)
             Engine.Step(1 / 60f);
