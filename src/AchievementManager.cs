@@ -38,9 +38,10 @@ public sealed class AchievementManager {
 			if(userNotLoggedOn)
 			{
 				// Only a PopupHelper already present in the loaded scene is used. With none
-				// present, popupHelper is null.
+				// present, no popup shows and the progress is still saved.
 				PopupHelper popupHelper = Object.FindObjectOfType<PopupHelper>();
-				popupHelper.Show(popupHelper.achievementPopup, GetAchivementNameByKey(achievementKey));
+				if (popupHelper != null)
+					popupHelper.Show(popupHelper.achievementPopup, GetAchivementNameByKey(achievementKey));
 			}
 			else
 			{

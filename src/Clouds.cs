@@ -30,8 +30,8 @@ public class Clouds : MonoBehaviour {
 			return;
 		}
 
-		// Both clouds always move toward +x, whatever direction is set.
-		float amount = speed * Time.deltaTime;
+		// Both clouds move toward the direction set: +x for Right, -x for Left.
+		float amount = speed * Time.deltaTime * (direction == Direction.Left ? -1 : 1);
 
 		Vector3 origCloudLeft = cloudLeft.transform.localPosition;
 		cloudLeft.transform.localPosition = new Vector3(origCloudLeft.x + amount, origCloudLeft.y, origCloudLeft.z);
@@ -41,6 +41,13 @@ public class Clouds : MonoBehaviour {
 
 		switch(direction){
 		case Direction.Left:
+			// Mirrors Right: a cloud past the other's width is placed directly after its partner.
+			if(origCloudLeft.x <= -cloudRight.width){
+				cloudLeft.transform.localPosition = new Vector3(cloudRight.width + origCloudRight.x + amount, 0, 0);
+			}
+			if(origCloudRight.x <= -cloudLeft.width){
+				cloudRight.transform.localPosition = new Vector3(cloudLeft.width + origCloudLeft.x + amount, 0, 0);
+			}
 			break;
 		case Direction.Right:
 			// Once a cloud passes the other's width, it is placed directly behind its partner, so

@@ -53,6 +53,7 @@ public class GameController : MonoBehaviour {
     private HashSet<Monkey> monkeysEating = new HashSet<Monkey>();
     private HashSet<Monkey> monkeysInterrupted = new HashSet<Monkey>();
     private float nextWaveDelay = 0;
+    private int gamesEnded = 0;
 
     private int treeSpawnerIndex = 1;
     
@@ -72,6 +73,7 @@ public class GameController : MonoBehaviour {
         DisableAllComponents();
         
         foreach (Tree tree in waveManager.trees) {
+            tree.spawnGroup.OnMonkeySpawn += OnMonkeySpawn;
             tree.spawnGroup.OnMonkeyGoalReached += OnMonkeyGoalReached;
             tree.spawnGroup.OnMonkeyDeath += OnMonkeyDeath;
             tree.spawnGroup.OnMonkeyStunBegin += OnMonkeyStunBegin;
@@ -138,11 +140,10 @@ public class GameController : MonoBehaviour {
             Vector3 monkeyPos = monkey.transform.position;
             Vector3 relative = monkeyPos - cameraPos;
             float sign = Mathf.Sign(relative.x);
-            // Shared by both indicators and set by the last monkey looked at, so its sign follows
-            // that monkey rather than the side drawn.
+            // Set by the last monkey looked at; each indicator takes its distance on its own side.
             screenX_SAME = (screenWidth - indicatorWidth / 2) * sign;
 
-            // A monkey counts as off screen only when its offset, taken into camera space, lies
+            // A monkey counts as off screen only when its position, taken into camera space, lies
             // beyond half the collider width.
             bool check = Mathf.Abs(cameraScroller.transform.InverseTransformPoint(monkeyPos).x) > screenWidth;
             if (check) {
@@ -163,7 +164,7 @@ public class GameController : MonoBehaviour {
         if (hasMonkeyOnLeft) {
             localY_LEFT = cameraScroller.transform.InverseTransformPoint(0, maxTop_LEFT, 0).y;
             warningIndicatorLeft.alpha = 1;
-            warningIndicatorLeft.transform.localPosition = new Vector3(screenX_SAME, localY_LEFT, 0);
+            warningIndicatorLeft.transform.localPosition = new Vector3(-Mathf.Abs(screenX_SAME), localY_LEFT, 0);
         } else {
             warningIndicatorLeft.alpha = 0;
         }
@@ -171,7 +172,7 @@ public class GameController : MonoBehaviour {
         if (hasMonkeyOnRight) {
             localY_RIGHT = cameraScroller.transform.InverseTransformPoint(0, maxTop_RIGHT, 0).y;
             warningIndicatorRight.alpha = 1;
-            warningIndicatorRight.transform.localPosition = new Vector3(screenX_SAME, localY_RIGHT, 0);
+            warningIndicatorRight.transform.localPosition = new Vector3(Mathf.Abs(screenX_SAME), localY_RIGHT, 0);
         } else {
             warningIndicatorRight.alpha = 0;
         }
@@ -234,9 +235,10 @@ public class GameController : MonoBehaviour {
     }
 
     public void EndGame() {
-        // Setting Stopped first makes Update and NextWave do nothing from here on, including a
-        // pending popup close.
+        // Setting Stopped first makes Update and NextWave do nothing from here on; counting the
+        // end makes a pending popup close do nothing.
         state = State.Stopped;
+        gamesEnded++;
         DisableAllComponents();
         Destroy(musicInstance);
         // The end-game sound takes the music slot, so the next PlayMusic destroys it.
@@ -380,8 +382,12 @@ public class GameController : MonoBehaviour {
         Popup popup = ShowPopupPerWave(waveManager.currentWaveIndex);
         cameraScroller.enabled = false;
         // Trees are updated or spawned only once the wave popup closes, so the new wave's info is
-        // not pushed while the popup is showing.
+        // not pushed while the popup is showing, nor at all once this game has ended.
+        int gamesEndedAtShow = gamesEnded;
         popup.OnClose += delegate {
+            if (gamesEnded != gamesEndedAtShow) {
+                return;
+            }
             int updateCount = waveManager.trees.Count;
             // waveInfo entries line up with existing trees first; any extra entries each create
             // one new tree.
@@ -454,9 +460,7 @@ public class GameController : MonoBehaviour {
         if (spawner != null) {
             spawner.waveInfo.Push(waveInfo);
 
-            // New trees also subscribe to OnMonkeySpawn, which the trees present at Start do not,
-            // so off-screen tracking on spawn and enabling the scroller happen only for monkeys
-            // from spawned trees.
+            // New trees subscribe to the same events as the trees present at Start.
             spawner.spawnGroup.OnMonkeySpawn += OnMonkeySpawn;
             spawner.spawnGroup.OnMonkeyDeath += OnMonkeyDeath;
             spawner.spawnGroup.OnMonkeyGoalReached += OnMonkeyGoalReached;

@@ -85,7 +85,8 @@ public class Monkey : MonoBehaviour
             if (!lockMovement)
                 transform.localPosition = new Vector3 (position.x, position.y + speedConst * Time.deltaTime, position.z);
 
-            if (transform.localPosition.y >= goalHeight)
+            // A quiet monkey that has already stopped at its goal does not reach it again.
+            if (transform.localPosition.y >= goalHeight && !(state == State.Quiet && lockMovement))
                 onHitGoalZone ();
 
             _currentFlipbook.timeScale = speedConst / velocity;

@@ -64,7 +64,7 @@ public class PopupAchievement : Popup
         iTween.ValueTo(gameObject, iTween.Hash(
             "from", 0.0f,
             "to", 1.0f,
-            "time", .5f,
+            "time", duration,
             "EaseType", this.easeType,
             "onupdate", "onOpeningUpdate",
             "onupdatetarget", gameObject,

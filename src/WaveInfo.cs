@@ -21,7 +21,7 @@ public class WaveInfo
 	}
 	
 	/// <summary>
-	/// Leaves monkeyQueue null; passing this to SetWave or ToString would throw.
+	/// Leaves monkeyQueue null; passing this to SetWave would throw.
 	/// </summary>
 	public WaveInfo(int waveNumber)
 	{
@@ -37,7 +37,7 @@ public class WaveInfo
 		                      "   public float startDelay; = {2};\n" +
 		                      "   public float spawnFrequency; = {3};\n" ,
 		                      waveNumber,
-		                      monkeyQueue.ToString(),
+		                      monkeyQueue,
 		                      startDelay,
 		                      spawnFrequency);
 	}

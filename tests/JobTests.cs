@@ -61,6 +61,11 @@ public class JobTests : GameTest
         Assert.Equal("End Game Sound(Clone)", Game.musicInstance.name);
         Assert.All(MonkeysOf(0), m => Assert.Equal(Monkey.State.Quiet, m.state));
         Assert.False(Trees[0].enabled);
+        int goals = 0;
+        foreach (Monkey monkey in MonkeysOf(0))
+            monkey.OnGoalReached += (sender, e) => goals++;
+        Run("wait 0.5");
+        Assert.Equal(0, goals);
     }
 
     [Fact]
@@ -191,6 +196,12 @@ public class JobTests : GameTest
         Assert.Equal(1, Game.healthBar.bar.fillAmount);
         Assert.True(WaitFor(() => Trees.Count == 1));
         Assert.Equal(0, Trees[0].transform.localPosition.x);
+
+        Run("wait 0.1", "restart", "wait 0.1");
+        Assert.Single(Popups);
+        Run("restart");
+        Assert.True(WaitFor(() => Trees.Count > 0));
+        Assert.Empty(Popups);
     }
 
     [Fact]
