@@ -41,7 +41,7 @@ public sealed class AchievementManager {
 				// present, no popup shows and the progress is still saved.
 				PopupHelper popupHelper = Object.FindObjectOfType<PopupHelper>();
 				if (popupHelper != null)
-					popupHelper.Show(popupHelper.achievementPopup, GetAchivementNameByKey(achievementKey));
+					popupHelper.Show(popupHelper.achievementPopup, GetAchievementNameByKey(achievementKey));
 			}
 			else
 			{
@@ -62,7 +62,7 @@ public sealed class AchievementManager {
 	/// <summary>
 	/// Returns the literal text "null" for an unknown key, not a null reference.
 	/// </summary>
-	public string GetAchivementNameByKey(string achievementKey)
+	public string GetAchievementNameByKey(string achievementKey)
     {
 	  switch (achievementKey)
 		{

@@ -57,7 +57,7 @@ public class GameController : MonoBehaviour {
 
     private int treeSpawnerIndex = 1;
     
-    private HashSet<Monkey> monkeysOffseen = new HashSet<Monkey>();
+    private HashSet<Monkey> monkeysOffscreen = new HashSet<Monkey>();
 
     public GameObject musicInstance { get; private set; }
     public GameObject indicatorSoundInstance { get; private set; }
@@ -130,49 +130,49 @@ public class GameController : MonoBehaviour {
         float screenWidth = cameraScroller.GetComponent<BoxCollider2D>().size.x / 2;
         bool hasMonkeyOnLeft = false;
         bool hasMonkeyOnRight = false;
-        float screenX_SAME = 0;
-        float localY_LEFT = 0;
-        float localY_RIGHT = 0;
+        float indicatorX = 0;
+        float localYLeft = 0;
+        float localYRight = 0;
 
-        float maxTop_LEFT = float.MinValue;
-        float maxTop_RIGHT = float.MinValue;
-        foreach (Monkey monkey in monkeysOffseen) {
+        float maxTopLeft = float.MinValue;
+        float maxTopRight = float.MinValue;
+        foreach (Monkey monkey in monkeysOffscreen) {
             Vector3 monkeyPos = monkey.transform.position;
             Vector3 relative = monkeyPos - cameraPos;
             float sign = Mathf.Sign(relative.x);
             // Set by the last monkey looked at; each indicator takes its distance on its own side.
-            screenX_SAME = (screenWidth - indicatorWidth / 2) * sign;
+            indicatorX = (screenWidth - indicatorWidth / 2) * sign;
 
             // A monkey counts as off screen only when its position, taken into camera space, lies
             // beyond half the collider width.
-            bool check = Mathf.Abs(cameraScroller.transform.InverseTransformPoint(monkeyPos).x) > screenWidth;
-            if (check) {
+            bool isOffscreen = Mathf.Abs(cameraScroller.transform.InverseTransformPoint(monkeyPos).x) > screenWidth;
+            if (isOffscreen) {
                 if (sign < 0) {
                     hasMonkeyOnLeft = true;
-                    if (monkeyPos.y > maxTop_LEFT) {
-                        maxTop_LEFT = monkeyPos.y;
+                    if (monkeyPos.y > maxTopLeft) {
+                        maxTopLeft = monkeyPos.y;
                     }
                 } else {
                     hasMonkeyOnRight = true;
-                    if (monkeyPos.y > maxTop_RIGHT) {
-                        maxTop_RIGHT = monkeyPos.y;
+                    if (monkeyPos.y > maxTopRight) {
+                        maxTopRight = monkeyPos.y;
                     }
                 }
             }
         }
 
         if (hasMonkeyOnLeft) {
-            localY_LEFT = cameraScroller.transform.InverseTransformPoint(0, maxTop_LEFT, 0).y;
+            localYLeft = cameraScroller.transform.InverseTransformPoint(0, maxTopLeft, 0).y;
             warningIndicatorLeft.alpha = 1;
-            warningIndicatorLeft.transform.localPosition = new Vector3(-Mathf.Abs(screenX_SAME), localY_LEFT, 0);
+            warningIndicatorLeft.transform.localPosition = new Vector3(-Mathf.Abs(indicatorX), localYLeft, 0);
         } else {
             warningIndicatorLeft.alpha = 0;
         }
 
         if (hasMonkeyOnRight) {
-            localY_RIGHT = cameraScroller.transform.InverseTransformPoint(0, maxTop_RIGHT, 0).y;
+            localYRight = cameraScroller.transform.InverseTransformPoint(0, maxTopRight, 0).y;
             warningIndicatorRight.alpha = 1;
-            warningIndicatorRight.transform.localPosition = new Vector3(Mathf.Abs(screenX_SAME), localY_RIGHT, 0);
+            warningIndicatorRight.transform.localPosition = new Vector3(Mathf.Abs(indicatorX), localYRight, 0);
         } else {
             warningIndicatorRight.alpha = 0;
         }
@@ -262,7 +262,7 @@ public class GameController : MonoBehaviour {
 
         monkeysEating.Clear();
         monkeysInterrupted.Clear();
-        monkeysOffseen.Clear();
+        monkeysOffscreen.Clear();
         Monkey.MovementMultiplier = 1;
 
         EnableAllComponents();
@@ -293,15 +293,15 @@ public class GameController : MonoBehaviour {
     }
 
     private void OnMonkeyVisible(object sender, CameraScroller.ScreenVisibilityArgs e) {
-        if (monkeysOffseen.Contains(e.monkey)) {
-            monkeysOffseen.Remove(e.monkey);
+        if (monkeysOffscreen.Contains(e.monkey)) {
+            monkeysOffscreen.Remove(e.monkey);
         }
     }
 
     private void OnMonkeyInvisible(object sender, CameraScroller.ScreenVisibilityArgs e) {
         // Dead monkeys are not tracked, so their leaving the view raises no warning.
         if (!e.monkey.isDead) {
-            monkeysOffseen.Add(e.monkey);
+            monkeysOffscreen.Add(e.monkey);
         }
     }
 
@@ -318,7 +318,7 @@ public class GameController : MonoBehaviour {
         }
 
         if (!cameraScroller.IsVisible(e.monkey.GetComponent<Collider2D>())) {
-            monkeysOffseen.Add(e.monkey);
+            monkeysOffscreen.Add(e.monkey);
         }
     }
 
@@ -326,8 +326,8 @@ public class GameController : MonoBehaviour {
         Monkey monkey = e.monkey;
         monkeysEating.Remove(monkey);
         monkeysInterrupted.Remove(monkey);
-        if (monkeysOffseen.Contains(e.monkey)) {
-            monkeysOffseen.Remove(e.monkey);
+        if (monkeysOffscreen.Contains(e.monkey)) {
+            monkeysOffscreen.Remove(e.monkey);
         }
         // Scoring happens on every death, including kills made by SkipWave.
         AchievementManager.Instance.AddMonkeyDeath (monkey);
@@ -456,19 +456,19 @@ public class GameController : MonoBehaviour {
 
     protected void SpawnTree(Vector3 position, WaveInfo waveInfo) {
         GameObject newTree = (GameObject) Instantiate(treePrefab);
-        Tree spawner = newTree.GetComponent<Tree>();
-        if (spawner != null) {
-            spawner.waveInfo.Push(waveInfo);
+        Tree tree = newTree.GetComponent<Tree>();
+        if (tree != null) {
+            tree.waveInfo.Push(waveInfo);
 
             // New trees subscribe to the same events as the trees present at Start.
-            spawner.spawnGroup.OnMonkeySpawn += OnMonkeySpawn;
-            spawner.spawnGroup.OnMonkeyDeath += OnMonkeyDeath;
-            spawner.spawnGroup.OnMonkeyGoalReached += OnMonkeyGoalReached;
-            spawner.spawnGroup.OnMonkeyStunBegin += OnMonkeyStunBegin;
-            spawner.spawnGroup.OnMonkeyStunEnd += OnMonkeyStunEnd;
+            tree.spawnGroup.OnMonkeySpawn += OnMonkeySpawn;
+            tree.spawnGroup.OnMonkeyDeath += OnMonkeyDeath;
+            tree.spawnGroup.OnMonkeyGoalReached += OnMonkeyGoalReached;
+            tree.spawnGroup.OnMonkeyStunBegin += OnMonkeyStunBegin;
+            tree.spawnGroup.OnMonkeyStunEnd += OnMonkeyStunEnd;
 
-            spawner.enabled = true;
-            waveManager.AddTree(spawner);
+            tree.enabled = true;
+            waveManager.AddTree(tree);
 
             float newTreePosX = 0;
 

@@ -55,7 +55,7 @@ public class SpawnGroup : MonoBehaviour
 	{
 		// Destroys the previous wave's spawn point clones before the array is replaced, so they
 		// are not leaked.
-		ClearPreviousSpawnGroups();
+		ClearPreviousSpawnPoints();
 
 		spawnFrequency = waveInfo.spawnFrequency;
 		delay = waveInfo.startDelay;
@@ -85,7 +85,7 @@ public class SpawnGroup : MonoBehaviour
 		}
 	}
 
-	private void ClearPreviousSpawnGroups()
+	private void ClearPreviousSpawnPoints()
 	{
 		currentMonkeyQueueIndex = 0;
 		
