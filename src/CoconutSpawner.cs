@@ -45,7 +45,7 @@ public class CoconutSpawner : MonoBehaviour {
             }
         }
 
-        GameObject newCoco = Instantiate(prefab) as GameObject;
+        GameObject newCoco = Instantiate(prefab);
         // Parenting keeps world scale by changing localScale, so the prefab's local scale is saved
         // and restored.
         Vector3 localScale = newCoco.transform.localScale;

@@ -182,7 +182,7 @@ public class GameController : MonoBehaviour {
             // stay off screen; it is cleared once none are.
             if (!indicatorSoundLock) {
                if (indicatorSoundInstance == null) {
-                    indicatorSoundInstance = Instantiate(indicatorSoundPrefab) as GameObject;
+                    indicatorSoundInstance = Instantiate(indicatorSoundPrefab);
                 }
                 indicatorSoundLock = true;
             }
@@ -242,7 +242,7 @@ public class GameController : MonoBehaviour {
         DisableAllComponents();
         Destroy(musicInstance);
         // The end-game sound takes the music slot, so the next PlayMusic destroys it.
-        musicInstance = Instantiate(endGameSoundPrefab) as GameObject;
+        musicInstance = Instantiate(endGameSoundPrefab);
 
         if (OnGameOver != null) {
             OnGameOver(this,null);
@@ -431,7 +431,7 @@ public class GameController : MonoBehaviour {
             case 10: 
                 AchievementManager.Instance.UnlockAchievementByKey ("YOUR_ACHIEVEMENT_ID_SPEED_UP_X2");
                 return popupHelper.Show(popupHelper.speedUpX2);
-        };
+        }
         // Waves past index 10 get the null popup, which still has to raise OnClose for trees to
         // get their wave info.
         return popupHelper.Show(popupHelper.nullPopup);
@@ -455,7 +455,7 @@ public class GameController : MonoBehaviour {
     }
 
     protected void SpawnTree(Vector3 position, WaveInfo waveInfo) {
-        GameObject newTree = (GameObject) Instantiate(treePrefab);
+        GameObject newTree = Instantiate(treePrefab);
         Tree tree = newTree.GetComponent<Tree>();
         if (tree != null) {
             tree.waveInfo.Push(waveInfo);
@@ -481,7 +481,7 @@ public class GameController : MonoBehaviour {
                 }
             } else {
                 // From index 4 on, trees extend only to the right: 4 gives 892, 5 gives 1338.
-                newTreePosX = Mathf.Floor(treeSpawnerIndex - 2) * 446;  
+                newTreePosX = (treeSpawnerIndex - 2) * 446;  
             }
             
             treeSpawnerIndex += 1;
@@ -503,7 +503,7 @@ public class GameController : MonoBehaviour {
             Destroy (musicInstance);
         }
 
-        musicInstance = Instantiate(soundPrefab) as GameObject;
+        musicInstance = Instantiate(soundPrefab);
         // Parented to the controller so the music goes away with it.
         musicInstance.transform.SetParent (this.transform);
     }

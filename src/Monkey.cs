@@ -72,7 +72,6 @@ public class Monkey : MonoBehaviour
     {
         updateSetFlipbook();
         
-        float speedConst = 0f;
         float velocity = SpeedConstant (speed);
 
         if (state == State.Climbing || state == State.Quiet) {
@@ -80,16 +79,14 @@ public class Monkey : MonoBehaviour
 
             Vector3 position = transform.localPosition;
 
-            speedConst = velocityScaled;
-
             if (!lockMovement)
-                transform.localPosition = new Vector3 (position.x, position.y + speedConst * Time.deltaTime, position.z);
+                transform.localPosition = new Vector3 (position.x, position.y + velocityScaled * Time.deltaTime, position.z);
 
             // A quiet monkey that has already stopped at its goal does not reach it again.
             if (transform.localPosition.y >= goalHeight && !(state == State.Quiet && lockMovement))
                 onHitGoalZone ();
 
-            _currentFlipbook.timeScale = speedConst / velocity;
+            _currentFlipbook.timeScale = velocityScaled / velocity;
         } else {
             _currentFlipbook.timeScale = 1f;
         }
@@ -285,7 +282,7 @@ public class Monkey : MonoBehaviour
             return;
         }
 
-        instancedSound = Instantiate (soundPrefab) as GameObject;
+        instancedSound = Instantiate (soundPrefab);
         instancedSound.transform.SetParent (transform);
     }
 

@@ -71,7 +71,7 @@ public class SpawnGroup : MonoBehaviour
 
 		foreach(SpawnPoint spawn in waveInfo.monkeyQueue)
 		{
-			GameObject clone = (GameObject) Instantiate(spawn.gameObject);
+			GameObject clone = Instantiate(spawn.gameObject);
 			// Scale and local position are read before reparenting and written back after, keeping
 			// the prefab's local layout under this group.
 			Vector3 previousScale = clone.transform.localScale;
@@ -230,7 +230,7 @@ public class SpawnGroup : MonoBehaviour
 		SpawnPoint.SpawnSide side = (SpawnPoint.SpawnSide) Mathf.RoundToInt (UnityEngine.Random.value + 1);
 		// Read before the side check, so the index must stay below the queue length even when the
 		// call returns without spawning.
-		SpawnPoint pickedSpawnPoint = spawnPoints[(currentMonkeyQueueIndex)];
+		SpawnPoint pickedSpawnPoint = spawnPoints[currentMonkeyQueueIndex];
 
 		// With both sides occupied the spawn is skipped without advancing the queue; the countdown
 		// has already been reset, so it retries one interval later.

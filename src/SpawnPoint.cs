@@ -39,7 +39,7 @@ public class SpawnPoint : MonoBehaviour
 
 		GameObject clone = Instantiate(prefab, 
 		                               spawnPoint.position, 
-		                               Quaternion.identity) as GameObject;		//	Spawn from given prefab
+		                               Quaternion.identity);		//	Spawn from given prefab
 		Vector3 localScale = clone.transform.localScale;
 
 		// Left spawns are mirrored on x so the monkey faces the other way.
