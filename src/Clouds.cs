@@ -70,12 +70,12 @@ public class Clouds : MonoBehaviour {
 		Vector3 origCloudRight = cloudRight.transform.localPosition;
 		switch(direction){
 		case Direction.Left:
-			cloudLeft.transform.localPosition = new Vector3(0,0,0);
+			cloudLeft.transform.localPosition = Vector3.zero;
 			cloudRight.transform.localPosition = new Vector3(cloudLeft.width,0,0);
 			break;
 		case Direction.Right:
 			cloudLeft.transform.localPosition = new Vector3(-cloudRight.width,0,0);
-			cloudRight.transform.localPosition = new Vector3(0,0,0);
+			cloudRight.transform.localPosition = Vector3.zero;
 			break;
 		}
 	}

@@ -74,7 +74,7 @@ public class PopupAchievement : Popup
 
     void onOpeningUpdate(float t)
     {
-        transform.localScale = Vector3.Lerp(Vector3.zero, new Vector3(1, 1, 1), t);
+        transform.localScale = Vector3.Lerp(Vector3.zero, Vector3.one, t);
     }
 
     void onOpeningCompleted()
@@ -168,7 +168,7 @@ public class PopupAchievement : Popup
 
     void onClosing2Update(float t)
     {
-        transform.localScale = Vector3.Lerp(new Vector3(1, 1, 1), Vector3.zero, t);
+        transform.localScale = Vector3.Lerp(Vector3.one, Vector3.zero, t);
     }
 
     void onClosing2Completed()

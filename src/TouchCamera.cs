@@ -46,14 +46,14 @@ public class TouchCamera : MonoBehaviour {
 				float newTouchDistance = newTouchVector.magnitude;
 
 				// Moves the old midpoint to the screen centre before rotating and zooming, then
-				// line 224 moves the new midpoint back. This keeps the pinch anchored between the
-				// fingers. The sum minus screen equals twice the offset from centre, which matches
+				// the last move brings the new midpoint back. This keeps the pinch anchored between
+				// the fingers. The sum minus screen equals twice the offset from centre, which matches
 				// dividing by screen.y rather than half of it.
 				transform.position += transform.TransformDirection((Vector3)((oldTouchPositions[0] + oldTouchPositions[1] - screen) * GetComponent<Camera>().orthographicSize / screen.y));
 				// The cross product over both lengths gives the sine of the angle between the
-				// finger vectors. The clamp keeps Asin inside its domain, and 0.0174532925
+				// finger vectors. The clamp keeps Asin inside its domain, and dividing by Deg2Rad
 				// converts radians to degrees.
-				transform.localRotation *= Quaternion.Euler(new Vector3(0, 0, Mathf.Asin(Mathf.Clamp((oldTouchVector.y * newTouchVector.x - oldTouchVector.x * newTouchVector.y) / oldTouchDistance / newTouchDistance, -1, 1)) / 0.0174532925f));
+				transform.localRotation *= Quaternion.Euler(new Vector3(0, 0, Mathf.Asin(Mathf.Clamp((oldTouchVector.y * newTouchVector.x - oldTouchVector.x * newTouchVector.y) / oldTouchDistance / newTouchDistance, -1, 1)) / Mathf.Deg2Rad));
 				// Moving the fingers apart shrinks orthographicSize, which zooms in. Doubling the
 				// spread halves the size.
 				GetComponent<Camera>().orthographicSize *= oldTouchDistance / newTouchDistance;
