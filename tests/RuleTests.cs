@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on.</summary>
+/// <summary>The rules the game's play rests on.</summary>
 public class RuleTests : GameTest
 {
     [Fact]

@@ -8,8 +8,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>One test for each job, run from the start as a player runs it.</summary>
-public class JobTests : GameTest
+/// <summary>One test for each thing the game does, run from the start as a player runs it.</summary>
+public class PlayTests : GameTest
 {
     [Fact]
     public void StartLoadsTheSceneSetsUpPlayGamesNeverSignedInAndPrintsTheVersion()
