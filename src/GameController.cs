@@ -473,7 +473,7 @@ public class GameController : MonoBehaviour {
             float newTreePosX = 0;
 
             if (treeSpawnerIndex < 4) {
-                // Indices 1 to 3 alternate sides around the centre: 1 gives -446, 2 gives 446, 3
+                // Index 1 is the centre and 2 and 3 go either side of it: 1 gives 0, 2 gives 446, 3
                 // gives -446.
                 newTreePosX = Mathf.Floor(treeSpawnerIndex / 2f) * 446;
                 if (treeSpawnerIndex % 2 == 1) {
