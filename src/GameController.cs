@@ -140,8 +140,8 @@ public class GameController : MonoBehaviour {
             Vector3 monkeyPos = monkey.transform.position;
             Vector3 relative = monkeyPos - cameraPos;
             float sign = Mathf.Sign(relative.x);
-            // Set by the last monkey looked at; each indicator takes its distance on its own side.
-            indicatorX = (screenWidth - indicatorWidth / 2) * sign;
+            // The indicators' distance from the centre; each indicator takes it on its own side.
+            indicatorX = screenWidth - indicatorWidth / 2;
 
             // A monkey counts as off screen only when its position, taken into camera space, lies
             // beyond half the collider width.
@@ -164,7 +164,7 @@ public class GameController : MonoBehaviour {
         if (hasMonkeyOnLeft) {
             localYLeft = cameraScroller.transform.InverseTransformPoint(0, maxTopLeft, 0).y;
             warningIndicatorLeft.alpha = 1;
-            warningIndicatorLeft.transform.localPosition = new Vector3(-Mathf.Abs(indicatorX), localYLeft, 0);
+            warningIndicatorLeft.transform.localPosition = new Vector3(-indicatorX, localYLeft, 0);
         } else {
             warningIndicatorLeft.alpha = 0;
         }
@@ -172,7 +172,7 @@ public class GameController : MonoBehaviour {
         if (hasMonkeyOnRight) {
             localYRight = cameraScroller.transform.InverseTransformPoint(0, maxTopRight, 0).y;
             warningIndicatorRight.alpha = 1;
-            warningIndicatorRight.transform.localPosition = new Vector3(Mathf.Abs(indicatorX), localYRight, 0);
+            warningIndicatorRight.transform.localPosition = new Vector3(indicatorX, localYRight, 0);
         } else {
             warningIndicatorRight.alpha = 0;
         }
